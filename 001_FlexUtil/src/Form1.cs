@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using IncaCtls = com.bratanix.IncaControls;
 
 namespace FlexUtil {
 	public class Form1 : System.Windows.Forms.Form {

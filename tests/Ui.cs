@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests {
+	/// <summary>
+	/// Runs window code on an STA thread of its own and answers the modal dialogs it opens.
+	/// </summary>
+	static class Ui {
+		public static void Run(Action body) {
+			Exception error = null;
+			Thread t = new Thread(() => { try { body(); } catch (Exception e) { error = e; } });
+			t.SetApartmentState(ApartmentState.STA);
+			t.Start();
+			if (!t.Join(60000))
+				throw new TimeoutException("UI thread did not finish");
+			if (error != null)
+				throw new Exception(error.Message, error);
+		}
+
+		/// <summary>
+		/// Each modal form shown from now on is handed to the next step in turn; the caption and
+		/// text of every message box are recorded in Shown.
+		/// </summary>
+		public static List<string> Answer(params Action<Form>[] steps) {
+			List<string> shown = new List<string>();
+			List<Form> seen = new List<Form>(EachOpenForm());
+			seen.RemoveAll(f => !f.Visible);
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			int i = 0;
+			timer.Interval = 50;
+			timer.Tick += (s, e) => {
+				seen.RemoveAll(f => !f.Visible);
+				foreach (Form f in new List<Form>(EachOpenForm()))
+					if (f.Visible && !seen.Contains(f)) {
+						seen.Add(f);
+						shown.Add(TextOf(f));
+						if (i < steps.Length)
+							steps[i++](f);
+					}
+			};
+			timer.Start();
+			return shown;
+		}
+
+		static IEnumerable<Form> EachOpenForm() {
+			foreach (Form f in Application.OpenForms)
+				yield return f;
+		}
+
+		static string TextOf(Form f) {
+			return f.Text + "|" + Field<string>(f, "msgbox_text");
+		}
+
+		public static IEnumerable<Control> All(Control c) {
+			foreach (Control x in c.Controls) {
+				yield return x;
+				foreach (Control y in All(x))
+					yield return y;
+			}
+		}
+
+		public static Action<Form> Press(string text) {
+			return f => {
+				foreach (Control c in All(f))
+					if (c is Button && c.Text == text) {
+						((Button)c).PerformClick();
+						return;
+					}
+				f.DialogResult = text == "Yes" ? DialogResult.Yes : text == "No" ? DialogResult.No : DialogResult.OK;
+			};
+		}
+
+		public static T Field<T>(object o, string name) {
+			for (Type t = o.GetType(); t != null; t = t.BaseType) {
+				FieldInfo fi = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (fi != null)
+					return (T)fi.GetValue(o);
+			}
+			return default(T);
+		}
+
+		public static object Call(object o, string name, params object[] args) {
+			MethodInfo mi = o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			try {
+				return mi.Invoke(o, args);
+			} catch (TargetInvocationException e) {
+				throw e.InnerException;
+			}
+		}
+	}
+}
