@@ -219,5 +219,31 @@ namespace Tests {
 				f.Dispose();
 			});
 		}
+
+		[Fact]
+		public void ShippedSchemaOffersTheFieldsOfTheShippedLayout() {
+			string bin = AppDomain.CurrentDomain.BaseDirectory;
+			List<string> offered = new List<string>();
+			Ui.Run(() => {
+				FlexUtil.Form1 f = Open(Path.Combine(bin, "printorder0.xml"));
+				Ui.Answer(d => { ((FlexUtil.SchemaForm)d).fs.FileName.Text = Path.Combine(bin, "OrderPrint.xsd"); Ui.Press("Εντάξει")(d); });
+				C<Button>(f, "Schema").PerformClick();
+				foreach (System.Collections.DictionaryEntry e in Ui.Field<System.Collections.IDictionary>(f, "lst"))
+					offered.Add((string)e.Key);
+				f.Close();
+			});
+			Assert.Contains("customer/custName", offered);
+			Assert.Contains("delivery/address", offered);
+			foreach (spec sp in AllSpecs(Read(Path.Combine(bin, "printorder0.xml"))))
+				Assert.Contains(sp.field, offered);
+		}
+
+		static List<spec> AllSpecs(flex x) {
+			List<spec> l = new List<spec>();
+			foreach (part p in new part[] { x.reportheader, x.header, x.line, x.footer, x.reportfooter })
+				if (p != null && p.spec != null)
+					l.AddRange(p.spec);
+			return l;
+		}
 	}
 }
