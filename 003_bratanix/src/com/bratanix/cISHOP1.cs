@@ -143,10 +143,9 @@ namespace com.bratanix
                     iq.nRecords > 0 )
             {
               sig_error = System.Convert.ToInt32( iq.GetRecord(0)[tt] );
-              // Flips 0 and 1, so the signature is read from the other column. The new value of tt
-              // also ends the inner loop when the match was in column 0.
-              tt = 1 - tt;
-              eafdss_sig = iq.GetRecord(0)[tt];
+              // The signature is read from the other column.
+              eafdss_sig = iq.GetRecord(0)[1 - tt];
+              break;
             }
         }
       }
