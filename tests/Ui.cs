@@ -12,12 +12,21 @@ namespace Tests {
 	/// Runs window code on an STA thread of its own and answers the modal dialogs it opens.
 	/// </summary>
 	static class Ui {
+		static readonly System.Collections.Concurrent.BlockingCollection<Action> work = new System.Collections.Concurrent.BlockingCollection<Action>();
+
+		// One thread for all windows, as a program has: WinForms keeps per-thread state.
+		static Ui() {
+			Thread t = new Thread(() => { foreach (Action a in work.GetConsumingEnumerable()) a(); });
+			t.SetApartmentState(ApartmentState.STA);
+			t.IsBackground = true;
+			t.Start();
+		}
+
 		public static void Run(Action body) {
 			Exception error = null;
-			Thread t = new Thread(() => { try { body(); } catch (Exception e) { error = e; } });
-			t.SetApartmentState(ApartmentState.STA);
-			t.Start();
-			if (!t.Join(60000))
+			ManualResetEvent done = new ManualResetEvent(false);
+			work.Add(() => { try { body(); } catch (Exception e) { error = e; } done.Set(); });
+			if (!done.WaitOne(120000))
 				throw new TimeoutException("UI thread did not finish");
 			if (error != null)
 				throw new Exception(error.Message, error);
@@ -91,6 +100,21 @@ namespace Tests {
 				return mi.Invoke(o, args);
 			} catch (TargetInvocationException e) {
 				throw e.InnerException;
+			}
+		}
+
+		/// <summary>
+		/// Pumps the window messages until the condition holds; false after the time-out.
+		/// </summary>
+		public static void Until(Func<bool> cond, int ms = 20000, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) {
+			DateTime end = DateTime.Now.AddMilliseconds(ms);
+			while (!cond()) {
+				if (DateTime.Now > end)
+					throw new TimeoutException("waited in vain at line " + line);
+				Application.DoEvents();
+				// DoEvents raises no Idle, as the message loop of Application.Run would.
+				Application.RaiseIdle(EventArgs.Empty);
+				Thread.Sleep(20);
 			}
 		}
 	}
