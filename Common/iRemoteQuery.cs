@@ -156,7 +156,7 @@ namespace com.bratanix
 				iFieldInfo f = q.GetField(i);
 				string n = f.name.ToUpper();
 				if (n.StartsWith("_"))
-					alias = n.Substring(1).ToLower();
+					alias = n.Substring(1);
 				else if (seen.Contains(n) && alias != null)
 					f.name = n = alias + "." + n;
 				seen.Add(n);

@@ -37,7 +37,7 @@ namespace Tests {
 				k.SetValue("PollingPeriod", polling);
 				k.SetValue("EafdssURL", eafdss);
 				k.SetValue("TamFolder", Tam);
-				k.SetValue("PrinterPositions", "1\r\nBar\r\nBARPRN\r\n2\r\nCash\r\nCASHPRN\r\n3\r\nTam\r\nTAMPRN\r\n");
+				k.SetValue("PrinterPositions", "1\r\nBar\r\nBARPRN\r\n2\r\nCash\r\nCASHPRN\r\n3\r\nTam\r\nTAMPRN\r\n4\r\nGroups\r\nGRPPRN\r\n");
 			}
 		}
 
@@ -49,7 +49,8 @@ namespace Tests {
 		}
 
 		static void ResetRows() {
-			Sql("DELETE FROM ishop_prpre WHERE PRTYPE=5");
+			Sql("DELETE FROM ishop_prpre WHERE PRTYPE=5 OR PRINTPOS=4");
+			Sql("DELETE FROM order_line WHERE SUBID>0");
 			Sql("UPDATE ishop_prpre SET PRDONE=0");
 			if (Directory.Exists(Spool))
 				Directory.Delete(Spool, true);
@@ -215,8 +216,8 @@ namespace Tests {
 			Assert.Equal("/tmp/other", loaded.TamFolder);
 			Assert.Equal(5, loaded.PollingPeriod);
 			Assert.Equal("secret", loaded.PostPassword);
-			Assert.Equal(4, loaded.PrinterPositions.Count);
-			PrinterPosition k = (PrinterPosition)loaded.PrinterPositions[3];
+			Assert.Equal(5, loaded.PrinterPositions.Count);
+			PrinterPosition k = (PrinterPosition)loaded.PrinterPositions[4];
 			Assert.Equal("9 Κουζίνα KITCHEN", k.Pos + " " + k.Name + " " + k.Printer);
 		}
 
@@ -239,6 +240,90 @@ namespace Tests {
 				Assert.True(f.Visible);
 				Exit(f);
 			});
+		}
+
+		[Fact]
+		public void EachPrintIdIsAPageAndSubLinesTakeTheirOwnCase() {
+			ResetRows();
+			Sql("INSERT INTO order_line SELECT ORDERID, ORDLINE, 1, 'X1', '', 'Χωρίς ζάχαρη', UNIT, '', -1, 0.5, 0.5, 0.5, 0.4, 0.5, VATPER, 0, 0, 0, 1 FROM order_line WHERE ORDERID=1001 AND ORDLINE=1");
+			Sql("INSERT INTO order_line SELECT ORDERID, ORDLINE, 2, 'X2', '', 'Με γάλα', UNIT, '', 1, 0.3, 0.3, 0.3, 0.2, 0.3, VATPER, 0, 0, 0, 1 FROM order_line WHERE ORDERID=1001 AND ORDLINE=1");
+			Sql("INSERT INTO ishop_prpre VALUES (1001, 1, 0, 1, 5, 4, 1, 0, 7, 'sh', ?, ''), (1001, 1, 1, 1, 5, 4, 2, 0, 7, 'sh', ?, ''), " +
+				"(1001, 1, 2, 1, 5, 4, 3, 0, 7, 'sh', ?, ''), (1001, 2, 0, 1, 6, 4, 1, 0, 7, 'sh', ?, '')", Command, Command, Command, Command);
+			Settings("secret");
+			Ui.Run(() => {
+				Form1 f = Start();
+				Notify(4);
+				Ui.Until(() => Sql("SELECT * FROM ishop_prpre WHERE PRINTPOS=4 AND PRDONE=1").Rows.Count == 4);
+				Exit(f);
+			});
+			string[] docs = Directory.GetFiles(Path.Combine(Spool, "GRPPRN"));
+			Assert.Equal(2, docs.Length);
+			string all = Printed("GRPPRN");
+			Assert.Contains("1 Καφές φρέντο     2\r\n2 Χωρίς ζάχαρη     2\r\n3 Με γάλα          2\r\n", all);
+			Assert.Contains("1 Πίτα             1\r\n", all);
+		}
+
+		static readonly string Command = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/printcmd.sh")) + " {PRINTER} {FILE}";
+
+		[Fact]
+		public void ParamsKeepTheirRangesAndTheirPrinterPositions() {
+			Params p = new Params(@"RestauPrint\tests-params");
+			p.Port = 0;
+			Assert.Equal(11000, p.Port);
+			p.Port = 65536;
+			Assert.Equal(11000, p.Port);
+			p.Port = 65535;
+			Assert.Equal(65535, p.Port);
+			p.PollingPeriod = -3;
+			Assert.Equal(0, p.PollingPeriod);
+			p.PrinterPositions.Add(new PrinterPosition(1, "Bar", "EPSON"));
+			p.PrinterPositions.Add(new PrinterPosition(12, "Κουζίνα", "HP 1"));
+			p.Save();
+			Params q = new Params(@"RestauPrint\tests-params");
+			q.Load();
+			Assert.Equal(65535, q.Port);
+			Assert.Equal(2, q.PrinterPositions.Count);
+			Assert.Equal("12 Κουζίνα (HP 1)", q.PrinterPositions[1].ToString());
+			// An empty list removes the value, and a later Load keeps the list it has.
+			p.PrinterPositions.Clear();
+			p.Save();
+			q.Load();
+			Assert.Equal(2, q.PrinterPositions.Count);
+			// A clone has positions of its own.
+			Params c = (Params)q.Clone();
+			((PrinterPosition)c.PrinterPositions[0]).Name = "changed";
+			Assert.Equal("Bar", ((PrinterPosition)q.PrinterPositions[0]).Name);
+		}
+
+		[Fact]
+		public void PrinterPositionsAreAddedChangedAndRemovedInTheirDialog() {
+			ArrayList before = new ArrayList { new PrinterPosition(1, "Bar", "EPSON"), new PrinterPosition(2, "Cash", "HP") };
+			object after = null, cancelled = null;
+			Ui.Run(() => {
+				Ui.Answer(d => {
+					Ui.Press("+")(d);
+					Ui.Field<TextBox>(d, "PosName").Text = "Κουζίνα";
+					Ui.Field<ComboBox>(d, "Printer").Text = "KITCHEN";
+					Ui.Field<ListBox>(d, "List").SelectedIndex = 0;
+					Ui.Press("X")(d);
+					Ui.Press("Εντάξει")(d);
+				});
+				after = new PrinterPositionEditor().EditValue(null, null, before);
+				Ui.Answer(d => { Ui.Press("X")(d); Ui.Press("Άκυρο")(d); });
+				cancelled = new PrinterPositionEditor().EditValue(null, null, before);
+			});
+			ArrayList l = (ArrayList)after;
+			Assert.Equal(new[] { "2 Cash (HP)", "3 Κουζίνα (KITCHEN)" }, l.ToArray().Select(o => o.ToString()).ToArray());
+			Assert.Same(before, cancelled);
+			Assert.Equal(2, before.Count);
+		}
+
+		[Fact]
+		public void RepeatedColumnsAreNamedAfterTheirMarker() {
+			DataTable t = Sql("SELECT 1 A, 2 B, 0 '_xx', 3 A, 4 C, 0 '_yy', 5 B, 6 C");
+			Assert.Equal("A B _XX XX.A C _YY YY.B YY.C", string.Join(" ", t.Columns.Cast<DataColumn>().Select(c => c.ColumnName)));
+			// Form1 reads them in lower case, as im.STATE.
+			Assert.Equal(5, t.Rows[0]["yy.B"]);
 		}
 	}
 }
