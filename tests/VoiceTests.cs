@@ -1,0 +1,88 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using com.bratanix;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Tests {
+	public class VoiceTests {
+		static readonly string Bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../004_com/bin/Debug/net48"));
+
+		static string Shell(string file, string args) {
+			ProcessStartInfo si = new ProcessStartInfo(file, args);
+			si.UseShellExecute = false;
+			si.RedirectStandardOutput = true;
+			si.WorkingDirectory = Bin;
+			si.EnvironmentVariables["MONO_IOMAP"] = "all";
+			using (Process p = Process.Start(si)) {
+				string output = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				Assert.Equal(0, p.ExitCode);
+				return output;
+			}
+		}
+
+		// The service listens at the first address of the host name: in a network namespace of
+		// its own that is the loopback address, which the client then reaches.
+		const string Script = @"ip link set lo up
+rm -f $LOCK; mono-service -l:$LOCK -d:$PWD iVoice.exe
+for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/20105) 2>/dev/null && break; sleep 0.2; done
+ask() { exec 3<>/dev/tcp/127.0.0.1/20105; printf '%s' ""$1"" >&3; cat <&3; echo; exec 3<&-; }
+ask 'DATA=%CE%A4%CF%81%CE%B1%CF%80%CE%AD%CE%B6%CE%B9%2012%20%CE%BC%CE%B5%201234&RATE=2&GENDER=Male&EOF'
+ask 'RATE=0&GENDER=Female&EOF'
+kill $(cat $LOCK)";
+
+		[Fact]
+		public void TheServiceSpeaksTextIntoANewWavFileAndRemovesOldOnes() {
+			string outdir = Path.Combine(Path.GetTempPath(), "ivoice-tests");
+			if (Directory.Exists(outdir))
+				Directory.Delete(outdir, true);
+			Directory.CreateDirectory(outdir);
+			string old = Path.Combine(outdir, DateTime.Now.AddMinutes(-11).ToString("yyyyMMdd.HHmmss") + ".1.wav");
+			File.WriteAllText(old, string.Empty);
+			using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\INCA Hellas\Sound Service"))
+				k.SetValue("outdir", outdir);
+			string script = Path.Combine(outdir, "..", "ivoice-client.sh");
+			File.WriteAllText(script, Script.Replace("$LOCK", Path.Combine(Path.GetTempPath(), "ivoice-tests.lock")));
+			string[] names = Shell("unshare", "-n bash " + script).Trim().Split('\n');
+			Assert.Equal(2, names.Length);
+			Assert.Matches(@"^\d{8}\.\d{6}\.\d+\.wav$", names[0]);
+			Assert.NotEqual(names[0], names[1]);
+			Assert.False(File.Exists(old));
+			Assert.False(File.Exists(Path.Combine(outdir, names[1])));
+			byte[] wav = File.ReadAllBytes(Path.Combine(outdir, names[0]));
+			Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(wav, 0, 4));
+			Assert.Equal(wav.Length - 44, BitConverter.ToInt32(wav, 40));
+			// One tone or pause for each symbol of the markup: the longer the text, the longer the sound.
+			int symbols = cTEXTPRO.TextToXML("Τραπέζι 12 με 1234").Split(new[] { ' ', '"' }, StringSplitOptions.RemoveEmptyEntries).Length;
+			Assert.True(wav.Length > 44 + symbols * 1000);
+		}
+
+		[Fact]
+		public void InstallUtilRunsTheProjectInstaller() {
+			string output = Shell("mono", "/usr/lib/mono/4.5/installutil.exe iVoice.exe");
+			Assert.Contains("OnAfterInstall", output);
+			Assert.Contains("OnCommitted", output);
+			Shell("mono", "/usr/lib/mono/4.5/installutil.exe /u iVoice.exe");
+		}
+
+		[Fact]
+		public void TextBecomesPronunciationMarkup() {
+			Assert.Equal("<PRON SYM=\" k k aa l iy s p eh r aa 1\"/><PRON SYM=\"_\"/>ok<PRON SYM=\"_\"/>" +
+				"<PRON SYM=\" _ dh ow dh eh k k aa 1\"/><PRON SYM=\"_\"/>", cTEXTPRO.TextToXML("Καλησπέρα, ok! 12"));
+			// Digraphs are read before their single letters.
+			Assert.Equal("<PRON SYM=\" iy y uh g aa eh ah f iy ae 1\"/>", cTEXTPRO.WordToXml("ΕΙΓΟΥΓΚΑΑΙΑΥΙΑ"));
+		}
+
+		[Fact]
+		public void NumbersAreReadInTriadsWithTheEuroGender() {
+			Assert.Equal(" ΧΙΛΙΑ ΔΙΑΚΟΣΙΑ ΤΡΙΑΝΤΑ ΤΕΣΕΡΑ", cTEXTPRO.iNumberToString("1234", true));
+			Assert.Equal(" ΧΙΛΙΕΣ ΔΙΑΚΟΣΙΕΣ ΤΡΙΑΝΤΑ ΤΕΣΕΡΕΙΣ", cTEXTPRO.iNumberToString("1234", false));
+			Assert.Equal(" ΕΝΑ ΕΚΑΤΟΜΜΥΡΙΟ ΕΚΑΤΟΝ ΔΩΔΕΚΑ ΧΙΛΙΑΔΕΣ ΕΚΑΤΟ", cTEXTPRO.iNumberToString("1112100", false));
+			Assert.Equal(" ΔΥΟ ΕΚΑΤΟΜΜΥΡΙΑ ΜΙΑ", cTEXTPRO.iNumberToString("2000001", false));
+			Assert.Equal(" ΜΗΔΕΝ", cTEXTPRO.iNumberToString("12abc", true));
+			Assert.Equal("πολύ μεγάλο νούμερο", cTEXTPRO.iNumberToString("1000000000", true));
+		}
+	}
+}
