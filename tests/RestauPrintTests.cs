@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows.Forms;
 using com.bratanix;
 using com.bratanix.RestauPrint;
+using Form1 = com.bratanix.RestauPrint.Form1;
 using Microsoft.Win32;
 using Xunit;
 
