@@ -91,7 +91,8 @@ namespace com.bratanix
 			int fcase = CaseOf(Instruction("Footer"), "case");
 			int rfcase = CaseOf(Instruction("ReportFooter"), "case");
 			List<XmlElement> details = new List<XmlElement>();
-			string key = Instruction("Line") == null ? string.Empty : Instruction("Line").GetAttribute("keyField");
+			XmlElement fil = Instruction("Line");
+			string key = fil == null ? string.Empty : fil.GetAttribute("keyField");
 			if (key.Length > 0)
 				foreach (XmlNode n in root.OwnerDocument.SelectNodes("/" + key))
 					details.Add((XmlElement)n);
