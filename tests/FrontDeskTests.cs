@@ -17,9 +17,14 @@ namespace Tests {
 	/// <summary>
 	/// The front desk's Form1, with the camera stand-in on port 8091.
 	/// </summary>
-	public class FrontDeskTests {
+	public class FrontDeskTests : IDisposable {
 		const int Port = 11101;
 		const string Key = @"Software\ComBratanix";
+		readonly IDisposable saved = Ui.KeepKey(Registry.CurrentUser, Key);
+
+		public void Dispose() {
+			saved.Dispose();
+		}
 		static readonly Type ParamsType = typeof(Desk).Assembly.GetType("com.bratanix.Params");
 
 		static void Settings() {

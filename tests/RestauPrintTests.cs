@@ -17,11 +17,16 @@ namespace Tests {
 	/// <summary>
 	/// RestauPrint's Form1 against the shop server stand-in on port 80 and MariaDB.
 	/// </summary>
-	public class RestauPrintTests {
+	public class RestauPrintTests : IDisposable {
 		const int Port = 11100;
 		static readonly string Spool = Path.Combine(Path.GetTempPath(), "restauprint-tests");
 		static readonly string Tam = Path.Combine(Spool, "tam");
 		static readonly string FailedFile = Path.Combine(Path.GetTempPath(), "3-Failed.xml");
+		readonly IDisposable saved = Ui.KeepKey(Registry.CurrentUser, Key());
+
+		public void Dispose() {
+			saved.Dispose();
+		}
 
 		// The key Form1 builds from its first argument.
 		static string Key() {
@@ -268,7 +273,8 @@ namespace Tests {
 
 		[Fact]
 		public void ParamsKeepTheirRangesAndTheirPrinterPositions() {
-			Params p = new Params(@"RestauPrint\tests-params");
+			string key = Key().Substring(@"Software\".Length);
+			Params p = new Params(key);
 			p.Port = 0;
 			Assert.Equal(11000, p.Port);
 			p.Port = 65536;
@@ -280,7 +286,7 @@ namespace Tests {
 			p.PrinterPositions.Add(new PrinterPosition(1, "Bar", "EPSON"));
 			p.PrinterPositions.Add(new PrinterPosition(12, "Κουζίνα", "HP 1"));
 			p.Save();
-			Params q = new Params(@"RestauPrint\tests-params");
+			Params q = new Params(key);
 			q.Load();
 			Assert.Equal(65535, q.Port);
 			Assert.Equal(2, q.PrinterPositions.Count);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -100,6 +101,52 @@ namespace Tests {
 				return mi.Invoke(o, args);
 			} catch (TargetInvocationException e) {
 				throw e.InnerException;
+			}
+		}
+
+		/// <summary>
+		/// Keeps a registry key as it is now, with its values, its subkeys and whether it exists at all,
+		/// and puts it back so when disposed: a test class takes one in its constructor and gives it
+		/// back in Dispose, which xunit calls after each test, passed or failed.
+		/// </summary>
+		public static IDisposable KeepKey(RegistryKey root, string name) {
+			return new SavedKey(root, name);
+		}
+
+		sealed class SavedKey : IDisposable {
+			readonly RegistryKey root;
+			readonly string name;
+			readonly Dictionary<string, KeyValuePair<object, RegistryValueKind>> values;
+			readonly Dictionary<string, SavedKey> subkeys;
+
+			public SavedKey(RegistryKey root, string name) {
+				this.root = root;
+				this.name = name;
+				using (RegistryKey k = root.OpenSubKey(name)) {
+					if (k == null)
+						return;
+					values = new Dictionary<string, KeyValuePair<object, RegistryValueKind>>();
+					subkeys = new Dictionary<string, SavedKey>();
+					foreach (string v in k.GetValueNames())
+						values[v] = new KeyValuePair<object, RegistryValueKind>(k.GetValue(v, null, RegistryValueOptions.DoNotExpandEnvironmentNames), k.GetValueKind(v));
+					foreach (string s in k.GetSubKeyNames())
+						subkeys[s] = new SavedKey(k, s);
+				}
+			}
+
+			public void Dispose() {
+				root.DeleteSubKeyTree(name, false);
+				if (values != null)
+					using (RegistryKey k = root.CreateSubKey(name))
+						Restore(k);
+			}
+
+			void Restore(RegistryKey k) {
+				foreach (KeyValuePair<string, KeyValuePair<object, RegistryValueKind>> v in values)
+					k.SetValue(v.Key, v.Value.Key, v.Value.Value);
+				foreach (KeyValuePair<string, SavedKey> s in subkeys)
+					using (RegistryKey sub = k.CreateSubKey(s.Key))
+						s.Value.Restore(sub);
 			}
 		}
 

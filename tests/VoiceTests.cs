@@ -6,7 +6,8 @@ using Microsoft.Win32;
 using Xunit;
 
 namespace Tests {
-	public class VoiceTests {
+	public class VoiceTests : IDisposable {
+		readonly IDisposable saved = Ui.KeepKey(Registry.LocalMachine, @"SOFTWARE\INCA Hellas\Sound Service");
 		static readonly string Bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../004_com/bin/Debug/net48"));
 
 		static string Shell(string file, string args) {
@@ -32,6 +33,10 @@ ask() { exec 3<>/dev/tcp/127.0.0.1/20105; printf '%s' ""$1"" >&3; cat <&3; echo;
 ask 'DATA=%CE%A4%CF%81%CE%B1%CF%80%CE%AD%CE%B6%CE%B9%2012%20%CE%BC%CE%B5%201234&RATE=2&GENDER=Male&EOF'
 ask 'RATE=0&GENDER=Female&EOF'
 kill $(cat $LOCK)";
+
+		public void Dispose() {
+			saved.Dispose();
+		}
 
 		[Fact]
 		public void TheServiceSpeaksTextIntoANewWavFileAndRemovesOldOnes() {
