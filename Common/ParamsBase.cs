@@ -65,10 +65,8 @@ namespace com.bratanix
 
 		protected int LoadInt(string name, int def)
 		{
-			RegistryKey k = rk;
-			object o = k == null ? null : k.GetValue(name);
 			int i;
-			return o != null && int.TryParse(o.ToString(), out i) ? i : def;
+			return int.TryParse(LoadString(name, null), out i) ? i : def;
 		}
 
 		public abstract void Save();
