@@ -48,13 +48,6 @@ namespace Tests {
 			return Ui.Field<ToolStripStatusLabel>(f, "address").Text;
 		}
 
-		static Button ButtonOf(Desk f, string text) {
-			foreach (Control c in Ui.All(f))
-				if (c is Button && c.Text == text)
-					return (Button)c;
-			return null;
-		}
-
 		static object Get(object o, string name) {
 			return ParamsType.GetProperty(name).GetValue(o, null);
 		}
@@ -102,22 +95,22 @@ namespace Tests {
 					iPictBoxEx pict = Ui.Field<iPictBoxEx>(f, "pict");
 					Func<Rectangle> square = () => pict.Image == null ? Rectangle.Empty : Square(pict.Image);
 					Ui.Until(() => square() == new Rectangle(160, 120, 10, 0));
-					ButtonOf(f, "►").PerformClick();
+					Ui.ButtonOf(f, "►").PerformClick();
 					Ui.Until(() => square().X == 170);
-					ButtonOf(f, "▲").PerformClick();
+					Ui.ButtonOf(f, "▲").PerformClick();
 					Ui.Until(() => square().Y == 110);
-					ButtonOf(f, "+").PerformClick();
+					Ui.ButtonOf(f, "+").PerformClick();
 					Ui.Until(() => square().Width == 20);
-					ButtonOf(f, "-").PerformClick();
+					Ui.ButtonOf(f, "-").PerformClick();
 					Ui.Until(() => square().Width == 10);
 					// A click asks to centre that point, and zooms in.
 					Ui.Call(f, "pict_MouseClick", pict, new MouseEventArgs(MouseButtons.Left, 1, 200, 100, 0));
 					Ui.Until(() => square() == new Rectangle(210, 90, 20, 0));
-					ButtonOf(f, "◄").PerformClick();
+					Ui.ButtonOf(f, "◄").PerformClick();
 					Ui.Until(() => square().X == 200);
-					ButtonOf(f, "▼").PerformClick();
+					Ui.ButtonOf(f, "▼").PerformClick();
 					Ui.Until(() => square().Y == 100);
-					ButtonOf(f, "⌂").PerformClick();
+					Ui.ButtonOf(f, "⌂").PerformClick();
 					Ui.Until(() => square() == new Rectangle(160, 120, 10, 0));
 					f.Close();
 					Assert.True(Ui.Field<cTHREADING>(f, "cam").Terminated);
@@ -132,10 +125,7 @@ namespace Tests {
 			Settings();
 			Ui.Run(() => {
 				Desk f = Start(false);
-				using (TcpClient c = new TcpClient("localhost", Port)) {
-					byte[] b = Encoding.ASCII.GetBytes("2101234567\n");
-					c.GetStream().Write(b, 0, b.Length);
-				}
+				Ui.SendLine(Port, "2101234567");
 				Ui.Until(() => Address(f) == "http://localhost/ishop/restau_tel.php?TEL=2101234567");
 				f.Close();
 				// Closed, the listener takes no more calls.
@@ -157,7 +147,7 @@ namespace Tests {
 					Set(p, "PostUser", 5);
 					Ui.Press("Εντάξει")(d);
 				});
-				ButtonOf(f, "Παράμετροι").PerformClick();
+				Ui.ButtonOf(f, "Παράμετροι").PerformClick();
 				f.Close();
 			});
 			ParamsBase q = (ParamsBase)Activator.CreateInstance(ParamsType, "ComBratanix");

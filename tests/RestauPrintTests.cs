@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Data;
 using System.IO;
-using System.Net.Sockets;
 using System.Text;
 using Thread = System.Threading.Thread;
 using System.Linq;
@@ -80,10 +79,7 @@ namespace Tests {
 		}
 
 		static void Notify(int pos) {
-			using (TcpClient c = new TcpClient("localhost", Port)) {
-				byte[] b = Encoding.ASCII.GetBytes(pos + "\n");
-				c.GetStream().Write(b, 0, b.Length);
-			}
+			Ui.SendLine(Port, pos.ToString());
 		}
 
 		// Starts the form as Program.Main does and waits for its connection.

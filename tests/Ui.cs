@@ -75,13 +75,30 @@ namespace Tests {
 			}
 		}
 
+		public static Button ButtonOf(Control c, string text) {
+			foreach (Control x in All(c))
+				if (x is Button && x.Text == text)
+					return (Button)x;
+			return null;
+		}
+
+		/// <summary>
+		/// Sends one line of text to a program's port on this machine, as a notification does.
+		/// </summary>
+		public static void SendLine(int port, string text) {
+			using (System.Net.Sockets.TcpClient c = new System.Net.Sockets.TcpClient("localhost", port)) {
+				byte[] b = System.Text.Encoding.ASCII.GetBytes(text + "\n");
+				c.GetStream().Write(b, 0, b.Length);
+			}
+		}
+
 		public static Action<Form> Press(string text) {
 			return f => {
-				foreach (Control c in All(f))
-					if (c is Button && c.Text == text) {
-						((Button)c).PerformClick();
-						return;
-					}
+				Button b = ButtonOf(f, text);
+				if (b != null) {
+					b.PerformClick();
+					return;
+				}
 				f.DialogResult = text == "Yes" ? DialogResult.Yes : text == "No" ? DialogResult.No : DialogResult.OK;
 			};
 		}
