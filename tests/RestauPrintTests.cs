@@ -55,7 +55,7 @@ namespace Tests {
 
 		static void ResetRows() {
 			Sql("DELETE FROM ishop_prpre WHERE PRTYPE=5 OR PRINTPOS=4");
-			Sql("DELETE FROM order_line WHERE SUBID>0");
+			Sql("DELETE FROM order_line WHERE SUBID>0 OR ORDERID=1003");
 			Sql("UPDATE ishop_prpre SET PRDONE=0");
 			if (Directory.Exists(Spool))
 				Directory.Delete(Spool, true);
@@ -250,19 +250,29 @@ namespace Tests {
 			Sql("INSERT INTO order_line SELECT ORDERID, ORDLINE, 1, 'X1', '', 'Χωρίς ζάχαρη', UNIT, '', -1, 0.5, 0.5, 0.5, 0.4, 0.5, VATPER, 0, 0, 0, 1 FROM order_line WHERE ORDERID=1001 AND ORDLINE=1");
 			Sql("INSERT INTO order_line SELECT ORDERID, ORDLINE, 2, 'X2', '', 'Με γάλα', UNIT, '', 1, 0.3, 0.3, 0.3, 0.2, 0.3, VATPER, 0, 0, 0, 1 FROM order_line WHERE ORDERID=1001 AND ORDLINE=1");
 			Sql("INSERT INTO ishop_prpre VALUES (1001, 1, 0, 1, 5, 4, 1, 0, 7, 'sh', ?, ''), (1001, 1, 1, 1, 5, 4, 2, 0, 7, 'sh', ?, ''), " +
-				"(1001, 1, 2, 1, 5, 4, 3, 0, 7, 'sh', ?, ''), (1001, 2, 0, 1, 6, 4, 1, 0, 7, 'sh', ?, '')", Command, Command, Command, Command);
+				"(1001, 1, 2, 1, 5, 4, 3, 0, 7, 'sh', ?, ''), (1001, 2, 0, 1, 6, 4, 1, 0, 7, 'sh', ?, ''), " +
+				"(1003, 1, 0, 1, 7, 4, 1, 0, 7, 'sh', ?, ''), (1002, 1, 0, 1, 8, 4, 1, 0, 7, 'no-such-command', '{FILE}', '')", Command, Command, Command, Command, Command);
+			// Order 1003 has a discount and no member row.
+			Sql("REPLACE INTO order_main VALUES (1003, 3, 'T99', 7, 0, '', '', 10, 1.00, 8.00, 1.04, 9.04)");
+			Sql("INSERT INTO order_line VALUES (1003, 1, 0, 'S1', '', 'Σαλάτα', 'τεμ', '', 1, 9.00, 9.00, 9.00, 8.00, 9.00, 13, 10, 8.00, 1.04, 2)");
 			Settings("secret");
+			System.Collections.Generic.List<string> shown = null;
 			Ui.Run(() => {
 				Form1 f = Start();
+				shown = Ui.Answer(Ui.Press("OK"));
 				Notify(4);
-				Ui.Until(() => Sql("SELECT * FROM ishop_prpre WHERE PRINTPOS=4 AND PRDONE=1").Rows.Count == 4);
+				Ui.Until(() => Sql("SELECT * FROM ishop_prpre WHERE PRINTPOS=4 AND PRDONE=1").Rows.Count == 5 && shown.Count == 1);
 				Exit(f);
 			});
+			// A print command that cannot be started is reported.
+			Assert.Contains("no-such-command", shown[0]);
 			string[] docs = Directory.GetFiles(Path.Combine(Spool, "GRPPRN"));
-			Assert.Equal(2, docs.Length);
+			Assert.Equal(3, docs.Length);
 			string all = Printed("GRPPRN");
 			Assert.Contains("1 Καφές φρέντο     2\r\n2 Χωρίς ζάχαρη     2\r\n3 Με γάλα          2\r\n", all);
 			Assert.Contains("1 Πίτα             1\r\n", all);
+			// The total before the discount.
+			Assert.Contains("1 Σαλάτα           1\r\n    9.00", all);
 		}
 
 		static readonly string Command = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/printcmd.sh")) + " {PRINTER} {FILE}";

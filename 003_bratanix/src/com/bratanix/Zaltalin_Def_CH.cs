@@ -361,7 +361,7 @@ namespace com.bratanix
 			}
 			else if (start >= j && j > 0)
 			{
-				start = j - 1;
+				start = j;
 			}
 
 			// A negative end means "to the last record", which is what the DataSet property relies

@@ -55,8 +55,8 @@ namespace com.bratanix
       }
       AddParam(icode);
       AddParam(isubcode);
-      // decimal.ToString uses the current culture, so the decimal separator may be a comma.
-      AddParam(quantity.ToString());
+      // Sent with a '.' decimal point whatever the machine's culture, as the dataset path does.
+      AddParam(quantity.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
       return true;
     }
@@ -111,9 +111,8 @@ namespace com.bratanix
 
     public override void    realex_leaving()
     {
-      // Runs after the base has cleared isrunning and fired the finish callback, so Done,
-      // TransactionId and the signature fields are set only after the caller has been notified.
-      base.realex_leaving();
+      // Done, TransactionId and the signature fields are set before the base clears isrunning and
+      // fires the finish callback, so the caller sees them.
       int       i, n = nQueries;
       iQuery    iq;
       for(i = 0; i < n; i++)
@@ -153,6 +152,7 @@ namespace com.bratanix
       {
         eafdss_src = GetStringConverted(eafdss_src, eafdss_sig);
       }
+      base.realex_leaving();
     }
 
     /// <summary>

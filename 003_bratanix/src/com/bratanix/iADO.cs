@@ -86,8 +86,8 @@ namespace com.bratanix
       isrunning = true;
       ret = true;
       xinterrupted = false;
-      // Each query element in the reply is stored at current_query, so more query blocks than
-      // slots here would throw IndexOutOfRangeException.
+      // Each query element in the reply is stored at current_query, from the first slot again.
+      current_query = 0;
       queryret = new iQuery[n];
     }
 
@@ -470,12 +470,13 @@ namespace com.bratanix
     private void updateProBar1(object sender, System.EventArgs e)
     {
 		  // Runs on the UI thread through Invoke; current_query may already point past the filled
-		  // slots, where Query would return null or throw.
-		  xform1.probar1.Value = Query(current_query).nRecords;
+		  // slots, where Query would return null or throw. More records than the estimate keep the
+		  // bar full.
+		  xform1.probar1.Value = Math.Min(Query(current_query).nRecords, xform1.probar1.Maximum);
     }
     private void updateProBar2(object sender, System.EventArgs e)
     {
-		 	xform1.probar2.Value = current_query;
+		 	xform1.probar2.Value = Math.Min(current_query, xform1.probar2.Maximum);
     }
     /// <summary>
     /// Called when the query is over. Marks the iADO as not running, clears the
@@ -499,8 +500,8 @@ namespace com.bratanix
     }
 
     /// <summary>
-    /// Builds the body as "NULL=0&amp;QUERY0=&lt;sql&gt;&amp;DATA0_0=&lt;p&gt;...". The SQL text is
-    /// not URL-encoded, but parameters are. Example: one query with one parameter "a b" gives
+    /// Builds the body as "NULL=0&amp;QUERY0=&lt;sql&gt;&amp;DATA0_0=&lt;p&gt;...". The SQL text and
+    /// the parameters are URL-encoded. Example: one query with one parameter "a b" gives
     /// "NULL=0&amp;QUERY0=...&amp;DATA0_0=a%20b".
     /// </summary>
     public virtual byte[] prepare_query()
@@ -515,7 +516,7 @@ namespace com.bratanix
       for(i = 0; i < n; i++)
       {
         b.AddRange( Utf8.GetBytes( String.Format("&QUERY{0}=", i) ) );
-        b.AddRange( Utf8.GetBytes( (string)queries[i] ) );
+        b.AddRange( URL_Encode( Utf8.GetBytes( (string)queries[i] ) ) );
         // Assumes paramList has one entry for each query, which AddQuery keeps in step.
         k = ((ArrayList)paramList[i]).Count;
         for(j = 0; j < k; j++)
@@ -631,7 +632,8 @@ namespace com.bratanix
       }
 
       setProState("Parsing answer");
-      parse_answer( wres );
+      try               { parse_answer( wres ); }
+      catch(Exception e){ mesg = "Could not parse answer: " + e.Message; ret = false; }
       wres.Close();
       realex_leaving();
 
@@ -662,14 +664,17 @@ namespace com.bratanix
     }
 
     /// <summary>
-    /// Losing focus counts as a cancel. The UI thread then blocks until the worker finishes, but
-    /// the worker's own Invoke calls target this same UI thread.
+    /// Losing focus counts as a cancel. The UI thread then waits until the worker finishes, running
+    /// the worker's own Invoke calls, which target this same UI thread.
     /// </summary>
     private void form1_Deactivate(object sender, EventArgs e)
     {
       thr1 = false;
       while( isrunning )
+      {
+        Application.DoEvents();
         Thread.Sleep(10);
+      }
     }
     private void buttonX1_Click(object sender, System.EventArgs e)
     {

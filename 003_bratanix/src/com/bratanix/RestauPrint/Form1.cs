@@ -182,7 +182,7 @@ namespace com.bratanix.RestauPrint
 				}
 				if (iprm.PollingPeriod > 0)
 				{
-					counter_tbl.Add(0, 0);
+					lock (counter_tbl) counter_tbl.Add(0, 0);
 					timer1_Tick(timer1, EventArgs.Empty);
 					timer1.Interval = iprm.PollingPeriod * 1000;
 					timer1.Enabled = true;
@@ -513,7 +513,7 @@ namespace com.bratanix.RestauPrint
 						totFull.DiscTotal = dr.IsNull("DISCTOTAL") ? 0 : Convert.ToDecimal(dr["DISCTOTAL"]);
 						totFull.NetTotal = dr.IsNull("NETTOTAL") ? 0 : Convert.ToDecimal(dr["NETTOTAL"]);
 						totFull.VatTotal = dr.IsNull("VATTOTAL") ? 0 : Convert.ToDecimal(dr["VATTOTAL"]);
-						totFull.NetBDTotal = totFull.NetTotal + totFull.NetBDTotal;
+						totFull.NetBDTotal = totFull.NetTotal + totFull.DiscTotal;
 						totFull.GrandTotal = dr.IsNull("GRANDTOTAL") ? 0 : Convert.ToDecimal(dr["GRANDTOTAL"]);
 						fd.Totals = totFull;
 						opr = new OrderPrint();
@@ -750,10 +750,11 @@ namespace com.bratanix.RestauPrint
 							foreach (LineData ld in op.line)
 								AppendFailedPost(op.header.orderid, ld.OrderLine, op.header.prtype, op.header.prid);
 						}
-						catch { }
+						catch { MessageBox.Show(string.Format("Η εντολή εκτύπωσης\n{0} {1}\nδεν μπόρεσε να εκτελεστεί", cmd, parms)); }
+						prc.Close();
 					}
-					File.Delete(outfile);
 				};//end transform
+				File.Delete(outfile);
 				File.Delete(tmpfile);
 				ListUpdater dl = myDeleteDelegate;
 				this.Invoke(dl, new object[] { ppos, op });
