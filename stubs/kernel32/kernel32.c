@@ -2,7 +2,8 @@
  * FindClose), which have no library here. They list a folder's entries with opendir/readdir and
  * fill FindData as the service lays it out: eleven ints, then the name in 260 bytes and the short
  * name in 14. The pattern's folder may be written with backslashes; every entry matches it, as
- * "*.*" does. A folder that cannot be read gives a null handle. Mapped by iVoice.exe.config. */
+ * "*.*" does. A folder that cannot be read gives INVALID_HANDLE_VALUE (-1). Mapped by
+ * iVoice.exe.config. */
 #include <dirent.h>
 #include <string.h>
 #include <stdlib.h>
@@ -42,7 +43,7 @@ void *FindFirstFile(const char *pattern, FindData *f)
 		closedir(d);
 		d = NULL;
 	}
-	return d;
+	return d != NULL ? (void *)d : (void *)-1;
 }
 
 int FindNextFile(void *handle, FindData *f)

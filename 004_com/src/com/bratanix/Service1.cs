@@ -36,9 +36,17 @@ namespace com.bratanix
         public void AcceptCallback(IAsyncResult ar)
         {
             Socket asyncState = (Socket) ar.AsyncState;
-            Socket soClient = asyncState.EndAccept(ar);
+            Socket soClient;
+            try
+            {
+                soClient = asyncState.EndAccept(ar);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
             asyncState.BeginAccept(this.acb, asyncState);
-            StateObject state = new StateObject(this.n += 1, soClient);
+            StateObject state = new StateObject(System.Threading.Interlocked.Increment(ref this.n), soClient);
             soClient.BeginReceive(state.buffer, 0, 0x400, SocketFlags.None, this.rcb, state);
         }
 
@@ -47,7 +55,7 @@ namespace com.bratanix
             string str = DateTime.Now.AddMinutes(-10.0).ToString("yyyyMMdd.HHmmss");
             FindData findFileData = new FindData();
             IntPtr ha = LibWrap.FindFirstFile(this.basePath + "*.*", findFileData);
-            if (ha != IntPtr.Zero)
+            if (ha != new IntPtr(-1))
             {
                 do
                 {
@@ -111,7 +119,7 @@ namespace com.bratanix
         {
             try
             {
-                this.basePath = (string) Registry.LocalMachine.OpenSubKey(@"SOFTWARE\INCA Hellas\Sound Service").GetValue("outdir");
+                this.basePath = (string) Registry.LocalMachine.OpenSubKey(@"SOFTWARE\INCA Hellas\Sound Service").GetValue("outdir", @"c:\tmp\snd");
             }
             catch
             {
@@ -147,10 +155,19 @@ namespace com.bratanix
             string str;
             StateObject asyncState = (StateObject) ar.AsyncState;
             Socket soClient = asyncState.soClient;
-            int count = soClient.EndReceive(ar);
+            int count;
+            try
+            {
+                count = soClient.EndReceive(ar);
+            }
+            catch (SocketException)
+            {
+                soClient.Close();
+                return;
+            }
             if (count > 0)
             {
-                str = HttpUtility.UrlDecode(Encoding.UTF8.GetString(asyncState.buffer, 0, count));
+                str = Encoding.UTF8.GetString(asyncState.buffer, 0, count);
                 asyncState.sb.Append(str);
                 if (asyncState.sb.ToString().EndsWith("&EOF"))
                 {
@@ -168,17 +185,17 @@ namespace com.bratanix
                         {
                             if (strArray3[0] == "DATA")
                             {
-                                src = strArray3[1];
+                                src = HttpUtility.UrlDecode(strArray3[1]);
                                 continue;
                             }
                             if (strArray3[0] == "RATE")
                             {
-                                str3 = strArray3[1];
+                                str3 = HttpUtility.UrlDecode(strArray3[1]);
                                 continue;
                             }
                             if (strArray3[0] == "GENDER")
                             {
-                                str4 = strArray3[1];
+                                str4 = HttpUtility.UrlDecode(strArray3[1]);
                             }
                         }
                     }
@@ -234,7 +251,7 @@ namespace com.bratanix
             IPHostEntry hostEntry = Dns.Resolve(Dns.GetHostName());
             IPAddress address = hostEntry.AddressList[0];
             IPEndPoint localEP = new IPEndPoint(address, 0x4e89);
-            this.so1 = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            this.so1 = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             try
             {
                 this.so1.Bind(localEP);
@@ -243,6 +260,8 @@ namespace com.bratanix
             }
             catch
             {
+                this.so1.Close();
+                throw;
             }
         }
 

@@ -25,13 +25,13 @@ namespace com.bratanix
 			  		c1=temps[0];
 					
 			  		// Only the first character decides the path; any other token is appended
-			  		// unchanged.
+			  		// as XML text.
 			  		if (char.IsNumber(c1)) sb1.Append(WordToXml(iNumberToString(temps,true)));
 			  		else if (mk1.IndexOf(c1) >=0 || mk2.IndexOf(c1) >=0) 
 					{
 			  			sb1.Append(WordToXml(temps));
 			  		}
-                    else sb1.Append(temps);
+                    else sb1.Append(System.Security.SecurityElement.Escape(temps));
 
                     // Every non-empty token is followed by a pause symbol.
                     sb1.Append("<PRON SYM=\"_\"/>");
