@@ -112,6 +112,20 @@ namespace Tests {
 				Assert.Equal(new object[] { "New_1", "qty" }, ToStrings(specs));
 				C<NumericUpDown>(f, "MaxLines").Value = 12;
 
+				// A save that fails, for want of the backup (the file was removed meanwhile) or in the
+				// writing (the file is open elsewhere), says so and keeps the editor open.
+				File.Delete(file);
+				List<string> shown = Ui.Answer(Ui.Press("OK"), Ui.Press("OK"));
+				C<Button>(f, "Save").PerformClick();
+				File.WriteAllText(file, Layout);
+				part.SelectedIndex = 2;
+				using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+					C<Button>(f, "Save").PerformClick();
+				File.WriteAllText(file, Layout);
+				Assert.Equal(2, shown.Count);
+				Assert.Contains("δεν μπόρεσε να σωθεί", shown[1]);
+				Assert.True(C<Panel>(f, "Panel").Visible);
+				part.SelectedIndex = 2;
 				C<Button>(f, "Save").PerformClick();
 				Assert.False(C<Panel>(f, "Panel").Visible);
 				f.Close();
@@ -162,6 +176,7 @@ namespace Tests {
         <xs:element name=""orderid"" type=""xs:int""><xs:annotation><xs:documentation>Παραγγελία</xs:documentation></xs:annotation></xs:element>
         <xs:element name=""customer"" type=""customerType""/>
         <xs:element name=""invoicee"" type=""customerType""/>
+        <xs:element name=""note""/>
       </xs:sequence></xs:complexType></xs:element>
   </xs:sequence></xs:complexType></xs:element>
   <xs:element name=""Other"" type=""xs:string""/>
@@ -199,7 +214,7 @@ namespace Tests {
 					Ui.Press("Εντάξει")(d);
 				});
 				C<Button>(f, "button1").PerformClick();
-				Assert.Equal(new[] { "customer/custName=Κεφαλή/Όνομα", "header=Κεφαλή", "invoicee/custName=Κεφαλή/Όνομα", "orderid=Κεφαλή/Παραγγελία" }, rows);
+				Assert.Equal(new[] { "customer/custName=Κεφαλή/Όνομα", "header=Κεφαλή", "invoicee/custName=Κεφαλή/Όνομα", "note=Κεφαλή", "orderid=Κεφαλή/Παραγγελία" }, rows);
 				Assert.Equal("customer/custName", C<TextBox>(f, "Field").Text);
 
 				shown = Ui.Answer(d => { ((FlexUtil.SchemaForm)d).fs.FileName.Text = bad; Ui.Press("Εντάξει")(d); }, Ui.Press("OK"));

@@ -1103,7 +1103,7 @@ namespace FlexUtil {
 			}
 		}
 
-		private void DoSave() {
+		private bool DoSave() {
 			FileStream fls = null;
 			if (fx.line != null)
 				fx.line.max = (byte)MaxLines.Value;
@@ -1114,7 +1114,7 @@ namespace FlexUtil {
 			try {
 				File.Copy(fs.FileName.Text, backup, true);
 			} catch  {
-				return;
+				return false;
 			}
 			bool err = true;
 
@@ -1158,6 +1158,7 @@ namespace FlexUtil {
 				} catch {
 				}
 			}
+			return !err;
 		}
 
 		private void Save_Click(object sender, System.EventArgs e) {
@@ -1165,7 +1166,11 @@ namespace FlexUtil {
 			// fx before it is serialised.
 			Specs.SelectedIndex = -1;
 			Part.SelectedIndex = -1;
-			DoSave();
+			// A save that fails is reported and the editor stays open with the changes.
+			if (!DoSave()) {
+				MessageBox.Show(string.Format("Το αρχείο\n{0}\nδεν μπόρεσε να σωθεί.", fs.FileName.Text));
+				return;
+			}
 			// Skips the confirmation, since the changes are already saved.
 			proceed_cancel = true;
 			Cancel.PerformClick();
@@ -1347,6 +1352,9 @@ namespace FlexUtil {
 
 			if (xn.HasChildNodes) {
 				foreach (XmlNode xn1 in xn.ChildNodes) {
+					// A child without a name or type attribute keeps none of its sibling's.
+					name = null;
+					type0 = pr_type;
 					try {
 						name = xn1.Attributes["name"].Value;
 						type0 = xn1.Attributes["type"].Value;
