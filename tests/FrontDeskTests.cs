@@ -208,5 +208,29 @@ namespace Tests {
 				f.Dispose();
 			});
 		}
+
+		[Fact]
+		public void ACameraThatDropsTheConnectionIsAskedAgain() {
+			Settings();
+			TcpListener l = new TcpListener(System.Net.IPAddress.Loopback, 8092);
+			l.Start();
+			Ui.Run(() => {
+				Desk f = new Desk(false);
+				cTHREADING t = new cTHREADING(new MethodInvoker(() => { }), f);
+				t.Url = "http://localhost:8092/image";
+				t.Execute();
+				// Each time the stream's headers come and then the connection is reset.
+				for (int i = 0; i < 2; i++)
+					using (Socket s = l.AcceptSocket()) {
+						s.Receive(new byte[4096]);
+						s.Send(Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: multipart/x-mixed-replace;boundary=myboundary\r\n\r\n"));
+						System.Threading.Thread.Sleep(300);
+						s.LingerState = new LingerOption(true, 0);
+					}
+				t.Terminated = true;
+				l.Stop();
+				f.Dispose();
+			});
+		}
 	}
 }

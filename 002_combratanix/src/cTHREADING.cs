@@ -170,7 +170,11 @@ namespace com.bratanix
             {
                 byteMax=0;
                 startPos=keyLen;
-                switch(todo)
+                // The command is taken before the slow camera calls, so one queued meanwhile waits
+                // for the next pass.
+                ToDo t=todo;
+                todo=ToDo.Nothing;
+                switch(t)
                 {
                     case ToDo.GoHone:
                         lanGoHome();
@@ -180,7 +184,7 @@ namespace com.bratanix
                     case ToDo.MoveLeft:
                     case ToDo.MoveRight:
                     case ToDo.MoveUp:
-                        lanMove(todo);
+                        lanMove(t);
                         break;
 
                     case ToDo.ZoomIn:
@@ -195,7 +199,6 @@ namespace com.bratanix
                         lanAreaZoom();
                         break;
                 }
-                todo=ToDo.Nothing;
                 realexec_sub();
                 // The 30 ms pause limits how often the camera is asked for a new frame.
                 System.Threading.Thread.Sleep(30);
@@ -223,7 +226,13 @@ namespace com.bratanix
             try {
                 Stream sm=wrx.GetResponseStream();
                 BinaryReader br=new BinaryReader(sm,System.Text.Encoding.ASCII);
-                int l=br.Read(bread,0,reclen);
+                int l;
+                try 
+                {
+                    l=br.Read(bread,0,reclen);
+                } catch {
+                    l=0;
+                }
                 while(l>0) {
                     if(byteMax+l>byteArray.Length)
                     {
