@@ -36,9 +36,11 @@ for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/20105) 2>/dev/null && break; 
 ask() { exec 3<>/dev/tcp/127.0.0.1/20105; printf '%s' ""$1"" >&3; cat <&3; echo; exec 3<&-; }
 ";
 
-		static string[] Service(string outdir, string script) {
+		static readonly string Outdir = Path.Combine(Path.GetTempPath(), "ivoice-tests");
+
+		static string[] Service(string script) {
 			string file = Path.Combine(Path.GetTempPath(), "ivoice-client.sh");
-			File.WriteAllText(file, (Start + script).Replace("$LOCK", Path.Combine(Path.GetTempPath(), "ivoice-tests.lock")).Replace("$OUT", outdir));
+			File.WriteAllText(file, (Start + script).Replace("$LOCK", Path.Combine(Path.GetTempPath(), "ivoice-tests.lock")).Replace("$OUT", Outdir));
 			return Shell("unshare", "-n bash " + file).Trim().Split('\n');
 		}
 
@@ -48,13 +50,12 @@ ask() { exec 3<>/dev/tcp/127.0.0.1/20105; printf '%s' ""$1"" >&3; cat <&3; echo;
 
 		[Fact]
 		public void TheServiceSpeaksTextIntoANewWavFileAndRemovesOldOnes() {
-			string outdir = Path.Combine(Path.GetTempPath(), "ivoice-tests");
 			string old = DateTime.Now.AddMinutes(-11).ToString("yyyyMMdd.HHmmss") + ".1.wav";
 			using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\INCA Hellas\Sound Service"))
-				k.SetValue("outdir", outdir);
+				k.SetValue("outdir", Outdir);
 			// A client that resets its connection leaves the service running; an encoded & or = is
 			// part of the text.
-			string[] names = Service(outdir, @"touch $OUT/" + old + @"
+			string[] names = Service(@"touch $OUT/" + old + @"
 python3 -c ""import socket, struct, time
 s = socket.create_connection(('127.0.0.1', 20105)); s.send(b'DATA=x'); time.sleep(0.3)
 s.setsockopt(socket.SOL_SOCKET, socket.SO_LINGER, struct.pack('ii', 1, 0)); s.close()""
@@ -66,10 +67,10 @@ stop");
 			Assert.Equal(3, names.Length);
 			Assert.Matches(@"^\d{8}\.\d{6}\.\d+\.wav$", names[0]);
 			Assert.NotEqual(names[0], names[1]);
-			Assert.False(File.Exists(Path.Combine(outdir, old)));
-			Assert.False(File.Exists(Path.Combine(outdir, names[1])));
-			Assert.True(File.Exists(Path.Combine(outdir, names[2])));
-			byte[] wav = File.ReadAllBytes(Path.Combine(outdir, names[0]));
+			Assert.False(File.Exists(Path.Combine(Outdir, old)));
+			Assert.False(File.Exists(Path.Combine(Outdir, names[1])));
+			Assert.True(File.Exists(Path.Combine(Outdir, names[2])));
+			byte[] wav = File.ReadAllBytes(Path.Combine(Outdir, names[0]));
 			Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(wav, 0, 4));
 			Assert.Equal(wav.Length - 44, BitConverter.ToInt32(wav, 40));
 			// One tone or pause for each symbol of the markup: the longer the text, the longer the sound.
@@ -81,7 +82,7 @@ stop");
 		public void TheServiceStartsWithoutAnOutdirButNotOnABusyPort() {
 			using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\INCA Hellas\Sound Service"))
 				k.DeleteValue("outdir", false);
-			string[] lines = Service(Path.Combine(Path.GetTempPath(), "ivoice-tests"), @"ask 'RATE=0&EOF'
+			string[] lines = Service(@"ask 'RATE=0&EOF'
 stop
 python3 -c ""import socket, time
 s = socket.socket(); s.setsockopt(socket.SOL_SOCKET, socket.SO_REUSEADDR, 1); s.bind(('127.0.0.1', 20105)); s.listen(1); time.sleep(6)"" &
