@@ -263,7 +263,7 @@ namespace com.bratanix
         case OrderHowTo.Invoicing:
         case OrderHowTo.Receipt:
         case OrderHowTo.Transactions:
-          int       tabCount, rowCount, colCount, k;
+          int       row, rowCount, colCount, k;
           // Requires AddDataSet first; dataset1 is null otherwise.
           j = dataset1.Tables.Count;
           for(i = 0; i < j; i++)
@@ -277,9 +277,9 @@ namespace com.bratanix
               bb.AddRange( URL_Encode( Utf8.GetBytes( dc.ColumnName ) ) );
             }
             rowCount = dt1.Rows.Count;
-            for(tabCount = 0; tabCount < rowCount; tabCount++)
+            for(row = 0; row < rowCount; row++)
             {
-              object[]  ar1 = dt1.Rows[tabCount].ItemArray;
+              object[]  ar1 = dt1.Rows[row].ItemArray;
               string    str;
               colCount = ar1.Length;
               for(k = 0; k < colCount; k++)
@@ -307,7 +307,7 @@ namespace com.bratanix
                       fnm == "System.Double" )
                     str = str.Replace(',', '.');
                 }
-                bb.AddRange( Utf8.GetBytes( String.Format("&T{0}R{1}[]=", i, tabCount) ) );
+                bb.AddRange( Utf8.GetBytes( String.Format("&T{0}R{1}[]=", i, row) ) );
                 bb.AddRange( URL_Encode( Utf8.GetBytes( str ) ) );
               }
             }

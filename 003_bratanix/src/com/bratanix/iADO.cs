@@ -769,10 +769,10 @@ namespace com.bratanix
     /// <returns>A "percentage", as a double, i.e. without % sign. </returns>
     public double             ProgressETotal()
     {
-      int   ioueries = queries.Count;
-      if( ioueries == 0 ) return 0.0;
+      int   nqueries = queries.Count;
+      if( nqueries == 0 ) return 0.0;
       // Example: 2 of 4 queries finished gives 50.0.
-      return (double)current_query / ioueries * 100.0;
+      return (double)current_query / nqueries * 100.0;
     }
     /// <summary>
     /// Progress in a single query = this query's records completed / estimated records.
@@ -784,9 +784,9 @@ namespace com.bratanix
     {
       // Returns 0 once every query is parsed, because current_query then equals the slot count.
       if( current_query >= queryret.Length ) return 0.0;
-      iQuery   nos = (iQuery)queryret[current_query];
-      if( nos == null ) return 0.0;
-      int       er = nos.estimRecords;
+      iQuery   iq = queryret[current_query];
+      if( iq == null ) return 0.0;
+      int       er = iq.estimRecords;
       if( er == 0 ) return 0.0;
       int       cr = Query(current_query).nRecords;
       return (double)cr / er * 100.0;
@@ -823,7 +823,7 @@ namespace com.bratanix
     /// <returns></returns>
     public iQuery             Query(int queryNo)
     {
-      return (iQuery)queryret[queryNo];
+      return queryret[queryNo];
     }
 
     /// <summary>

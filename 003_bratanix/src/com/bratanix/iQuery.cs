@@ -261,7 +261,7 @@ namespace com.bratanix
 		public DataSet DataSetPart(int part, DataSet lds)
 		{
 			// Parts are windows of 300 records: part 2 covers records 600 to 899.
-			DataSet ds = GetDataSetFromTo(part * 300, (part + 1) * 300);
+			DataSet ds = GetDataSetFromTo(part * iADO.CHUNK, (part + 1) * iADO.CHUNK);
 
 			// Tables and columns not present in lds are dropped, so later parts can be merged into
 			// the first part's DataSet with a matching schema.
