@@ -48,7 +48,7 @@ namespace Tests {
 			op.footer.Totals = new Totals();
 			op.footer.Totals.GrandTotal = 10.5m;
 			op.footer.signature = "$$EAFDSS14..$$";
-			// As Form1.ProcessingPart2 writes it.
+			// As Form1.ProcessPage writes it.
 			string data = Path.Combine(Dir, "order.xml");
 			Directory.CreateDirectory(Dir);
 			XmlTextWriter w = new XmlTextWriter(data, Encoding.UTF8);

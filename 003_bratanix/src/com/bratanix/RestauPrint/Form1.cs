@@ -343,12 +343,12 @@ namespace com.bratanix.RestauPrint
 						rq3.Send();
 
 						hd = new HeaderData(); //new billing header containing info from order_main, order_prop
-						addressType ac = new addressType(),ai = new addressType(), id_akou=new addressType(); // billing, invoice, delivery
+						addressType ac = new addressType(),ai = new addressType(), ad=new addressType(); // billing, invoice, delivery
 						customerType ctc = new customerType(),cti = new customerType(); // customer, invoicee
 						ctc.custAddress = ac; cti.custAddress = ai;
 						ac.address = new string[] { string.Empty, string.Empty }; ac.phone = new string[] { string.Empty };
 						ai.address = new string[] { string.Empty, string.Empty }; ai.phone = new string[] { string.Empty };
-						id_akou.address = new string[] { string.Empty, string.Empty }; id_akou.phone = new string[] { string.Empty };
+						ad.address = new string[] { string.Empty, string.Empty }; ad.phone = new string[] { string.Empty };
 						DataRowCollection rc1=null;
 						ctc.custCode = Str(dr, "LOGIN");
 						ctc.custName = Str(dr, "COMPANY");
@@ -445,49 +445,49 @@ namespace com.bratanix.RestauPrint
 											hd.departure = pvalue;
 											break;
 										case "DLV_BRANCHNAME":
-											id_akou.branchname = pvalue;
+											ad.branchname = pvalue;
 											break;
 										case "DLV_ADDR1":
-											id_akou.address[0] = pvalue;
+											ad.address[0] = pvalue;
 											break;
 										case "DLV_ADDR2":
-											id_akou.address[1] = pvalue;
+											ad.address[1] = pvalue;
 											break;
 										case "DLV_CITY":
-											id_akou.city = pvalue;
+											ad.city = pvalue;
 											break;
 										case "DLV_STATE":
-											id_akou.state = pvalue;
+											ad.state = pvalue;
 											break;
 										case "DLV_ZIP":
-											id_akou.zip = pvalue;
+											ad.zip = pvalue;
 											break;
 										case "DLV_COUNTRY":
-											id_akou.country = pvalue;
+											ad.country = pvalue;
 											break;
 										case "DLV_PHONE":
-											id_akou.phone[0] = pvalue;
+											ad.phone[0] = pvalue;
 											break;
 										case "DLV_FAX":
-											id_akou.fax = pvalue;
+											ad.fax = pvalue;
 											break;
 										case "DLV_FLOOR":
-											id_akou.floor = pvalue;
+											ad.floor = pvalue;
 											break;
 										case "DLV_BELL":
-											id_akou.bell = pvalue;
+											ad.bell = pvalue;
 											break;
 									}
 								}
 							}
 						}
-						if (lines != null) ProcessingPart2(ppos, opr, fd, lines, vatanal);
+						if (lines != null) ProcessPage(ppos, opr, fd, lines, vatanal);
 						//reinit values for new page
 						hd.orderid = orderid;
 						hd.padded_orderid=(string)dr["PADDED_ORDERID"];
 						hd.table = (string)dr["COMPANY"];
 						hd.customer = cti;
-						hd.delivery = id_akou;
+						hd.delivery = ad;
 						hd.deliveryCust=ctc;
 						DateTime dt = DateTime.Now;
 						hd.orderdate = dt.ToString("dd/MM/yyyy");
@@ -642,15 +642,14 @@ namespace com.bratanix.RestauPrint
 					vata.Total2 += ld.INetValue + ld.IVATValue;
 				}
 				if (lines != null)
-					ProcessingPart2(ppos, opr, fd, lines, vatanal);
+					ProcessPage(ppos, opr, fd, lines, vatanal);
 			}
 		}
 
-		private void ProcessingPart2(PrinterPosition ppos, OrderPrint op, FooterData fd, ArrayList lines, Hashtable vatanal)
+		private void ProcessPage(PrinterPosition ppos, OrderPrint op, FooterData fd, ArrayList lines, Hashtable vatanal)
 		{
 			int ei = 0;
-			int evatc = vatanal.Count;
-			fd.VATAnalysis = new VATAnalysisType[evatc];
+			fd.VATAnalysis = new VATAnalysisType[vatanal.Count];
 			foreach (DictionaryEntry kvp in vatanal)
 				fd.VATAnalysis[ei++] = (VATAnalysisType)kvp.Value;
 			op.line = (LineData[])lines.ToArray(typeof(LineData));
@@ -659,17 +658,17 @@ namespace com.bratanix.RestauPrint
 			//serialize OrderPrint
 			XmlSerializer s = new XmlSerializer(typeof(OrderPrint));
 			XmlTextWriter w = null;
-			bool flag = false;
+			bool serialized = false;
 			string tmpfile = Path.GetTempFileName();
 			try
 			{
 				w = new XmlTextWriter(tmpfile, Encoding.UTF8);
 				s.Serialize(w, op);
-				flag = true;
+				serialized = true;
 			}
 			catch { }
 			finally { if (w != null) w.Close(); }
-			if (flag)
+			if (serialized)
 			{
 				//transform calculations and escape codes
 				iFlex iflex = new iFlex();
@@ -677,12 +676,12 @@ namespace com.bratanix.RestauPrint
 
 				string outfile = Path.GetTempFileName();
 				string flexfile = string.Format(FlexFileFrm, op.header.flexno);
-				bool flag2 = true;
+				bool laidOut = true;
 				if (AbortThreads)
-					flag2 = false;
+					laidOut = false;
 				if (!iflex.ProcessFile(flexfile, tmpfile, outfile))
-					flag2 = false;
-				if (flag2)
+					laidOut = false;
+				if (laidOut)
 				{
 					string signature = null;
 					if (op.header.prtype == 2)

@@ -23,18 +23,18 @@ namespace com.bratanix.RestauPrint
 
 		public void StartListening()
 		{
-			TcpListener so1 = new TcpListener(IPAddress.Any, port);
-			so1.Start();
+			TcpListener listener = new TcpListener(IPAddress.Any, port);
+			listener.Start();
 			try
 			{
 				while (!form.AbortThreads)
 				{
-					if (!so1.Pending())
+					if (!listener.Pending())
 					{
 						Thread.Sleep(100);
 						continue;
 					}
-					using (TcpClient c = so1.AcceptTcpClient())
+					using (TcpClient c = listener.AcceptTcpClient())
 					{
 						c.ReceiveTimeout = 5000;
 						byte[] buffer = new byte[1024];
@@ -57,7 +57,7 @@ namespace com.bratanix.RestauPrint
 			}
 			finally
 			{
-				so1.Stop();
+				listener.Stop();
 			}
 		}
 	}
