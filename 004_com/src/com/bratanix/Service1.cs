@@ -19,10 +19,10 @@ namespace com.bratanix
         private AsyncCallback acb;
         private string basePath;
         private IContainer components = null;
-        private int n = 0;
+        private int lastSequenceId = 0;
         private AsyncCallback rcb;
         private AsyncCallback scb;
-        private Socket so1 = null;
+        private Socket listener = null;
 
         public Service1()
         {
@@ -35,33 +35,33 @@ namespace com.bratanix
 
         public void AcceptCallback(IAsyncResult ar)
         {
-            Socket asyncState = (Socket) ar.AsyncState;
+            Socket socket = (Socket) ar.AsyncState;
             Socket soClient;
             try
             {
-                soClient = asyncState.EndAccept(ar);
+                soClient = socket.EndAccept(ar);
             }
             catch (ObjectDisposedException)
             {
                 return;
             }
-            asyncState.BeginAccept(this.acb, asyncState);
-            StateObject state = new StateObject(System.Threading.Interlocked.Increment(ref this.n), soClient);
-            soClient.BeginReceive(state.buffer, 0, 0x400, SocketFlags.None, this.rcb, state);
+            socket.BeginAccept(this.acb, socket);
+            StateObject state = new StateObject(System.Threading.Interlocked.Increment(ref this.lastSequenceId), soClient);
+            soClient.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None, this.rcb, state);
         }
 
         private void cleanup_oldFiles()
         {
-            string str = DateTime.Now.AddMinutes(-10.0).ToString("yyyyMMdd.HHmmss");
+            string oldest = DateTime.Now.AddMinutes(-10.0).ToString("yyyyMMdd.HHmmss");
             FindData findFileData = new FindData();
-            IntPtr ha = LibWrap.FindFirstFile(this.basePath + "*.*", findFileData);
-            if (ha != new IntPtr(-1))
+            IntPtr handle = LibWrap.FindFirstFile(this.basePath + "*.*", findFileData);
+            if (handle != new IntPtr(-1))
             {
                 do
                 {
                     try
                     {
-                        if (string.Compare(findFileData.fileName, str) < 0)
+                        if (string.Compare(findFileData.fileName, oldest) < 0)
                         {
                             File.Delete(this.basePath + findFileData.fileName);
                         }
@@ -70,8 +70,8 @@ namespace com.bratanix
                     {
                     }
                 }
-                while (LibWrap.FindNextFile(ha, findFileData));
-                LibWrap.FindClose(ha);
+                while (LibWrap.FindNextFile(handle, findFileData));
+                LibWrap.FindClose(handle);
             }
         }
 
@@ -86,16 +86,14 @@ namespace com.bratanix
 
         private void doSpeak(string outfile, string src)
         {
-            SpeechVoiceSpeakFlags flags = SpeechVoiceSpeakFlags.SVSFlagsAsync;
-            SpeechStreamFileMode mode = SpeechStreamFileMode.SSFMCreateForWrite;
             SpVoice voice = new SpVoiceClass();
             string fileName = this.basePath + outfile;
             try
             {
                 SpFileStream stream = new SpFileStreamClass();
-                stream.Open(fileName, mode, false);
+                stream.Open(fileName, SpeechStreamFileMode.SSFMCreateForWrite, false);
                 voice.AudioOutputStream = stream;
-                voice.Speak(src, flags);
+                voice.Speak(src, SpeechVoiceSpeakFlags.SVSFlagsAsync);
                 voice.WaitUntilDone(-1);
                 stream.Close();
             }
@@ -144,17 +142,16 @@ namespace com.bratanix
 
         protected override void OnStop()
         {
-            if (this.so1 != null)
+            if (this.listener != null)
             {
-                this.so1.Close();
+                this.listener.Close();
             }
         }
 
         public void ReadCallback(IAsyncResult ar)
         {
-            string str;
-            StateObject asyncState = (StateObject) ar.AsyncState;
-            Socket soClient = asyncState.soClient;
+            StateObject state = (StateObject) ar.AsyncState;
+            Socket soClient = state.soClient;
             int count;
             try
             {
@@ -167,55 +164,53 @@ namespace com.bratanix
             }
             if (count > 0)
             {
-                str = Encoding.UTF8.GetString(asyncState.buffer, 0, count);
-                asyncState.sb.Append(str);
-                if (asyncState.sb.ToString().EndsWith("&EOF"))
+                state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, count));
+                if (state.sb.ToString().EndsWith("&EOF"))
                 {
-                    string outfile = DateTime.Now.ToString("yyyyMMdd.HHmmss.") + asyncState.sequenceId.ToString() + ".wav";
-                    string[] strArray = asyncState.sb.ToString().Split(new char[] { '&' });
+                    string outfile = DateTime.Now.ToString("yyyyMMdd.HHmmss.") + state.sequenceId.ToString() + ".wav";
+                    string[] fields = state.sb.ToString().Split(new char[] { '&' });
                     string src = string.Empty;
-                    string str3 = "0";
-                    string str4 = "Female";
-                    int length = strArray.Length;
+                    string rate = "0";
+                    string gender = "Female";
                     this.cleanup_oldFiles();
-                    for (int i = 0; i < (length - 1); i++)
+                    for (int i = 0; i < (fields.Length - 1); i++)
                     {
-                        string[] strArray3 = strArray[i].Split(new char[] { '=' });
-                        if (strArray3.Length == 2)
+                        string[] pair = fields[i].Split(new char[] { '=' });
+                        if (pair.Length == 2)
                         {
-                            if (strArray3[0] == "DATA")
+                            if (pair[0] == "DATA")
                             {
-                                src = HttpUtility.UrlDecode(strArray3[1]);
+                                src = HttpUtility.UrlDecode(pair[1]);
                                 continue;
                             }
-                            if (strArray3[0] == "RATE")
+                            if (pair[0] == "RATE")
                             {
-                                str3 = HttpUtility.UrlDecode(strArray3[1]);
+                                rate = HttpUtility.UrlDecode(pair[1]);
                                 continue;
                             }
-                            if (strArray3[0] == "GENDER")
+                            if (pair[0] == "GENDER")
                             {
-                                str4 = HttpUtility.UrlDecode(strArray3[1]);
+                                gender = HttpUtility.UrlDecode(pair[1]);
                             }
                         }
                     }
                     if (src != string.Empty)
                     {
-                        asyncState.sb.Length = 0;
-                        asyncState.sb.Append(@"<voice required=""Gender=");
-                        asyncState.sb.Append(SecurityElement.Escape(str4));
-                        asyncState.sb.Append(@"""/><rate absspeed=""");
-                        asyncState.sb.Append(SecurityElement.Escape(str3));
-                        asyncState.sb.Append(@""">");
-                        asyncState.sb.Append(cTEXTPRO.TextToXML(src));
-                        asyncState.sb.Append("</rate>");
-                        this.doSpeak(outfile, asyncState.sb.ToString());
+                        state.sb.Length = 0;
+                        state.sb.Append(@"<voice required=""Gender=");
+                        state.sb.Append(SecurityElement.Escape(gender));
+                        state.sb.Append(@"""/><rate absspeed=""");
+                        state.sb.Append(SecurityElement.Escape(rate));
+                        state.sb.Append(@""">");
+                        state.sb.Append(cTEXTPRO.TextToXML(src));
+                        state.sb.Append("</rate>");
+                        this.doSpeak(outfile, state.sb.ToString());
                     }
                     this.Send(soClient, outfile);
                 }
                 else
                 {
-                    soClient.BeginReceive(asyncState.buffer, 0, 0x400, SocketFlags.None, this.rcb, asyncState);
+                    soClient.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None, this.rcb, state);
                 }
             }
             else
@@ -235,10 +230,10 @@ namespace com.bratanix
         {
             try
             {
-                Socket asyncState = (Socket) ar.AsyncState;
-                asyncState.EndSend(ar);
-                asyncState.Shutdown(SocketShutdown.Both);
-                asyncState.Close();
+                Socket handler = (Socket) ar.AsyncState;
+                handler.EndSend(ar);
+                handler.Shutdown(SocketShutdown.Both);
+                handler.Close();
             }
             catch
             {
@@ -250,17 +245,17 @@ namespace com.bratanix
         {
             IPHostEntry hostEntry = Dns.Resolve(Dns.GetHostName());
             IPAddress address = hostEntry.AddressList[0];
-            IPEndPoint localEP = new IPEndPoint(address, 0x4e89);
-            this.so1 = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+            IPEndPoint localEP = new IPEndPoint(address, 20105);
+            this.listener = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             try
             {
-                this.so1.Bind(localEP);
-                this.so1.Listen(100);
-                this.so1.BeginAccept(this.acb, this.so1);
+                this.listener.Bind(localEP);
+                this.listener.Listen(100);
+                this.listener.BeginAccept(this.acb, this.listener);
             }
             catch
             {
-                this.so1.Close();
+                this.listener.Close();
                 throw;
             }
         }
@@ -273,13 +268,11 @@ namespace com.bratanix
             public int sequenceId;
             public Socket soClient;
 
-            public StateObject(int x, Socket sx)
+            public StateObject(int sequenceId, Socket soClient)
             {
-                this.soClient = null;
-                this.buffer = new byte[0x400];
-                this.sb = null;
-                this.sequenceId = x;
-                this.soClient = sx;
+                this.buffer = new byte[BufferSize];
+                this.sequenceId = sequenceId;
+                this.soClient = soClient;
                 this.sb = new StringBuilder();
             }
         }
@@ -289,9 +282,9 @@ namespace com.bratanix
             [DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
             public static extern IntPtr FindFirstFile(string fileName, [In, Out] Service1.FindData findFileData);
             [DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
-            public static extern bool FindNextFile(IntPtr ha, [Out] Service1.FindData findFileData);
+            public static extern bool FindNextFile(IntPtr handle, [Out] Service1.FindData findFileData);
             [DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
-            public static extern bool FindClose(IntPtr ha);
+            public static extern bool FindClose(IntPtr handle);
         }
 
         [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Auto)]
@@ -308,7 +301,7 @@ namespace com.bratanix
             public int nFileSizeLow = 0;
             public int dwReserved0 = 0;
             public int dwReserved1 = 0;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst=0x104)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst=260)]
             public string fileName = null;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst=14)]
             public string alternateFileName = null;
