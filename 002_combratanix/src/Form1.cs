@@ -72,7 +72,7 @@ namespace com.bratanix {
 
         private void Form1_Load(object sender,EventArgs e)
         {
-            Go(prm.HomePage1);
+            Go(prm.HomePage);
 
             lanIP=prm.CameraIP;
             cam=new cTHREADING(new MethodInvoker(ShowFrame),this);
@@ -158,7 +158,7 @@ namespace com.bratanix {
             {
                 string phone=r.ReadLine();
                 if(!string.IsNullOrEmpty(phone))
-                    BeginInvoke(new Action<string>(Go),prm.HomePage2.Replace("{PHONE}",phone.Trim()));
+                    BeginInvoke(new Action<string>(Go),prm.CallPage.Replace("{PHONE}",phone.Trim()));
             }
         }
 

@@ -31,7 +31,7 @@ namespace com.bratanix {
         [DefaultValue(HOMEPAGE)]
         [DisplayName("Αρχική σελίδα")]
         [Description("URL το οποίο φορτώνεται στο ξεκίνημα")]
-        public string HomePage1
+        public string HomePage
         {
             get { return m_HomePage; }
             set { m_HomePage=value; }
@@ -49,7 +49,7 @@ namespace com.bratanix {
         [DisplayName("Σελίδα τηλεφωνήματος")]
         [DefaultValue(CALLPAGE)]
         [Description("Σελίδα που φορτώνεται με νέο τηλεφώνημα")]
-        public string HomePage2
+        public string CallPage
         {
             get { return m_CallPage; }
             set { m_CallPage=value;}
@@ -64,7 +64,7 @@ namespace com.bratanix {
             set { m_CameraIP=value;}
         }
 
-        [DefaultValue((byte)25)]
+        [DefaultValue(FPS)]
         [DisplayName("Fps")]
         [Description("Frames ανά δευτερόλεπτο")]
         public byte Fps
@@ -132,8 +132,8 @@ namespace com.bratanix {
 
         public override void Save ()
         {
-            SaveValue("HomePage",HomePage1);
-            SaveValue("CallPage",HomePage2);
+            SaveValue("HomePage",HomePage);
+            SaveValue("CallPage",CallPage);
             SaveValue("ScanPage",ScanPage);
             SaveValue("PostUser",PostUser);
             SaveValue("PostPassword",PostPassword);
@@ -145,8 +145,8 @@ namespace com.bratanix {
 
         public override void Load ()
         {
-            HomePage1=LoadString("HomePage",HomePage1);
-            HomePage2=LoadString("CallPage",HomePage2);
+            HomePage=LoadString("HomePage",HomePage);
+            CallPage=LoadString("CallPage",CallPage);
             ScanPage=LoadString("ScanPage",ScanPage);
             PostUser=LoadInt("PostUser",PostUser);
             PostPassword=LoadString("PostPassword",PostPassword);
@@ -183,10 +183,10 @@ namespace com.bratanix {
             // Copies values field by field. The serial settings are rebuilt from the XML, so the
             // copy gets separate CommParams objects.
             Params p=new Params(this.RegistryString);
-            if(HomePage1!=null)
-                p.HomePage1=new string(HomePage1.ToCharArray());
-            if(HomePage2!=null)
-                p.HomePage2=new string(HomePage2.ToCharArray());
+            if(HomePage!=null)
+                p.HomePage=new string(HomePage.ToCharArray());
+            if(CallPage!=null)
+                p.CallPage=new string(CallPage.ToCharArray());
             if(ScanPage!=null)
                 p.ScanPage=new string(ScanPage.ToCharArray());
             if(CameraIP!=null)
