@@ -854,7 +854,7 @@ namespace FlexUtil {
 		}
 		private void Part_SelectedIndexChanged(object sender, System.EventArgs e) {
 			// Accumulator index applies only to numeric fields of the detail line.
-			label12.Visible = AccIdx.Visible = Part.SelectedIndex == 2 && Num.Checked;
+			label12.Visible = AccIdx.Visible = Part.SelectedIndex == LINE_IDX && Num.Checked;
 			label7.Visible = Dec.Visible = Num.Checked;
 			LoadNew();
 		}
@@ -868,20 +868,20 @@ namespace FlexUtil {
 			// region and case shown before; UnloadFields has already pushed the selected spec's
 			// edits into Specs.
 			if (previdx >= 0 && prevcase >= 0) {
-				if (previdx == 0) p = fx.reportheader;
-				else if (previdx == 1) p = fx.header;
-				else if (previdx == 2) p = fx.line;
-				else if (previdx == 3) p = fx.footer;
+				if (previdx == RHEADER_IDX) p = fx.reportheader;
+				else if (previdx == HEADER_IDX) p = fx.header;
+				else if (previdx == LINE_IDX) p = fx.line;
+				else if (previdx == FOOTER_IDX) p = fx.footer;
 				else p = fx.reportfooter;
 
 				if (p == null) {
-					if (previdx == 2) {
+					if (previdx == LINE_IDX) {
 						p = new flexLine();
 					} else {
 						p = new part();
-						if (previdx == 0) fx.reportheader = p;
-						else if (previdx == 1) fx.header = p;
-						else if (previdx == 3) fx.footer = p;
+						if (previdx == RHEADER_IDX) fx.reportheader = p;
+						else if (previdx == HEADER_IDX) fx.header = p;
+						else if (previdx == FOOTER_IDX) fx.footer = p;
 						else fx.reportfooter = p;
 					}
 				}
@@ -927,7 +927,7 @@ namespace FlexUtil {
 			int idx = Part.SelectedIndex;
 			int cs = (int)Case.Value;
 			PanelIn.Visible = idx >=0;
-			MaxLinesLabel.Visible = MaxLines.Visible = idx == 2;
+			MaxLinesLabel.Visible = MaxLines.Visible = idx == LINE_IDX;
 			if (idx < 0) {
 				// With no region selected nothing is written back next time; Save and Cancel rely
 				// on this after setting Part to -1.
@@ -936,21 +936,21 @@ namespace FlexUtil {
 			}
 
 			p = null;
-			if (idx == 0) p = fx.reportheader;
-			else if (idx == 1) p = fx.header;
-			else if (idx == 2) p = fx.line;
-			else if (idx == 3) p = fx.footer;
+			if (idx == RHEADER_IDX) p = fx.reportheader;
+			else if (idx == HEADER_IDX) p = fx.header;
+			else if (idx == LINE_IDX) p = fx.line;
+			else if (idx == FOOTER_IDX) p = fx.footer;
 			else p = fx.reportfooter;
 
 			if (p == null) {
-				if (idx == 2) {
+				if (idx == LINE_IDX) {
 					p = new flexLine();
 					fx.line = p as flexLine;
 				} else {
 					p = new part();
-					if (idx == 0) fx.reportheader = p;
-					else if (idx == 1) fx.header = p;
-					else if (idx == 3) fx.footer = p;
+					if (idx == RHEADER_IDX) fx.reportheader = p;
+					else if (idx == HEADER_IDX) fx.header = p;
+					else if (idx == FOOTER_IDX) fx.footer = p;
 					else fx.reportfooter = p;
 				}
 			}
@@ -1181,7 +1181,7 @@ namespace FlexUtil {
 		}
 
 		private void Num_CheckedChanged(object sender, System.EventArgs e) {
-			if (Part.SelectedIndex == 2)
+			if (Part.SelectedIndex == LINE_IDX)
 				label12.Visible = AccIdx.Visible = Num.Checked;
 			label7.Visible = Dec.Visible = Num.Checked;
 			if (!Num.Checked)
@@ -1193,7 +1193,7 @@ namespace FlexUtil {
 		private void Field_Leave(object sender, System.EventArgs e) {
 			string txt = Field.Text.Trim();
 			int idx = 0;
-			bool isaccbl = false;
+			bool isAccumulator = false;
 
 			// "##ACC<n>" with n from 1 to 30 names an accumulator; "##ACC12" gives 12. Such a
 			// field is forced numeric and its accumulator, literal and index inputs are disabled.
@@ -1201,13 +1201,13 @@ namespace FlexUtil {
 			if (txt.StartsWith("##ACC")) {
 				int.TryParse(txt.Substring(5), out idx);
 				if (idx >= 1 && idx <= 30) {
-					isaccbl = true;
+					isAccumulator = true;
 					Num.Checked = true;
 				}
 			}
-			if (isaccbl)
+			if (isAccumulator)
 				AccIdx.Value = 0;
-			AccIdx.Enabled = Lit.Enabled = Idx.Enabled = !isaccbl;
+			AccIdx.Enabled = Lit.Enabled = Idx.Enabled = !isAccumulator;
 
 			// Each entered name becomes an autocomplete suggestion.
 			Field.AutoCompleteCustomSource.Add(txt);
@@ -1261,19 +1261,19 @@ namespace FlexUtil {
 							}
 						}
 					}
-					int coco = f3.Root.Items.Count;
+					int roots = f3.Root.Items.Count;
 					// Returning inside the try skips the error message.
-					if (coco <= 0)
+					if (roots <= 0)
 						return;
 					f3.Root.SelectedIndex = 0;
-					if (coco > 1 && f3.ShowDialog() != DialogResult.OK)
+					if (roots > 1 && f3.ShowDialog() != DialogResult.OK)
 						return;
 
 					RecursiveScan(xl[0], null, null, null, lst);
 				}
-				ProcessList1(lst);
-				ProcessList2(ref lst, (string)f3.Root.Text);
-				ProcessList3(ref lst);
+				ExpandTypes(lst);
+				KeepRootEntries(ref lst, f3.Root.Text);
+				ShortenNames(ref lst);
 
 				if (f4 == null) f4 = new Choices();
 				f4.dg.Rows.Clear();
@@ -1399,7 +1399,7 @@ namespace FlexUtil {
 		/// path: with type AddressType and an entry AddressType/Street, Order/ShipTo becomes
 		/// Order/ShipTo/Street, and the docs are joined.
 		/// </summary>
-		private void ProcessList1(Dictionary<string, ExtraData> lst) {
+		private void ExpandTypes(Dictionary<string, ExtraData> lst) {
 			List<string> l = new List<string>();
 			Dictionary<string, ExtraData> l2 = null;
 			int c, c2 = -1;
@@ -1473,7 +1473,7 @@ namespace FlexUtil {
 		/// Keeps only entries under the chosen root, with the root prefix removed from the key and
 		/// the root's documentation removed from the doc.
 		/// </summary>
-		private void ProcessList2(ref Dictionary<string, ExtraData> lst, string root) {
+		private void KeepRootEntries(ref Dictionary<string, ExtraData> lst, string root) {
 			string root1 = string.Format("{0}/", root);
 			string s1;
 			int l;
@@ -1537,7 +1537,7 @@ namespace FlexUtil {
 		/// names in the "prev/current" form.
 		/// </summary>
 		/// <param name="lst">Has the hierarchical name (separated by '/') for key, type and documentation for value</param>
-		private void ProcessList3(ref Dictionary<string, ExtraData> lst) {
+		private void ShortenNames(ref Dictionary<string, ExtraData> lst) {
 			// Shortens each path: entries are grouped by their last segment, and leading segments
 			// shared within a group are stripped, so A/X/Name and A/Y/Name become X/Name and
 			// Y/Name, while a name found only once keeps its last segment.
@@ -1626,7 +1626,7 @@ namespace FlexUtil {
 					}
 					// A repeated shortened key makes Add throw, which Schema_Click reports as an
 					// unsuitable schema.
-					l7.Add(v.ToString(), l2[l9.idx]);
+					l7.Add(v, l2[l9.idx]);
 				}
 			}
 			lst = l7;
