@@ -1120,11 +1120,11 @@ namespace FlexUtil {
 
 			try {
 				part p = null;
-				for (int i=0; i<5; i++) {
-					if (i == 0) p = fx.reportheader;
-					else if (i == 1) p = fx.header;
-					else if (i == 2) p = fx.line;
-					else if (i == 3) p = fx.footer;
+				for (int i=RHEADER_IDX; i<=RFOOTER_IDX; i++) {
+					if (i == RHEADER_IDX) p = fx.reportheader;
+					else if (i == HEADER_IDX) p = fx.header;
+					else if (i == LINE_IDX) p = fx.line;
+					else if (i == FOOTER_IDX) p = fx.footer;
 					else p = fx.reportfooter;
 					if (p != null) {
 						// A region with no fixed lines and no specs is set to null so
@@ -1135,10 +1135,10 @@ namespace FlexUtil {
 						}
 					}
 					if (p == null) {
-						if (i == 0) fx.reportheader = p;
-						else if (i == 1) fx.header = p;
-						else if (i == 2) fx.line = (flexLine)p;
-						else if (i == 3) fx.footer = p;
+						if (i == RHEADER_IDX) fx.reportheader = p;
+						else if (i == HEADER_IDX) fx.header = p;
+						else if (i == LINE_IDX) fx.line = (flexLine)p;
+						else if (i == FOOTER_IDX) fx.footer = p;
 						else fx.reportfooter = p;
 					}
 				}
